@@ -216,7 +216,7 @@ namespace RoR2
 				if (ignoredHealthComponentList.Contains(victim) || TeamComponent.GetObjectTeam(victim.gameObject) == teamIndex
 					|| !hitBoxGroup.hitBoxes.Any(box => box.Contains(victim.body.corePosition))) continue;
 				ignoredHealthComponentList.Add(victim);
-				DamageInfo damageInfo = new DamageInfo { attacker = attacker, inflictor = inflictor, damage = damage, crit = isCrit, procCoefficient = procCoefficient, position = victim.body.corePosition };
+				DamageInfo damageInfo = new DamageInfo { attacker = attacker, inflictor = inflictor, damage = damage, crit = isCrit };
 				R2API.DamageAPI.CopyModdedDamageTypes(this, damageInfo);
 				victim.TakeDamage(damageInfo);
 				hit = true;
@@ -241,7 +241,7 @@ namespace RoR2
 		{
 			foreach (HealthComponent victim in HealthComponent.all)
 				if (TeamComponent.GetObjectTeam(victim.gameObject) != teamIndex && Vector3.Distance(victim.body.corePosition, position) <= radius)
-					victim.TakeDamage(new DamageInfo { attacker = attacker, inflictor = inflictor, damage = baseDamage, crit = crit, procCoefficient = procCoefficient, position = position });
+					victim.TakeDamage(new DamageInfo { attacker = attacker, inflictor = inflictor, damage = baseDamage, crit = crit });
 		}
 	}
 }
@@ -320,7 +320,6 @@ namespace RoR2.Skills
 		public struct Variant
 		{
 			public SkillDef skillDef;
-			public UnlockableDef unlockableDef;
 		}
 
 		public Variant[] variants = new Variant[0];

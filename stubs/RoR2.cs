@@ -74,7 +74,7 @@ namespace RoR2
 			if (body.HasBuff(RoR2Content.Buffs.HiddenInvincibility)) return;
 			float damage = damageInfo.crit ? damageInfo.damage * 2f : damageInfo.damage;
 			health -= damage;
-			GlobalEventManager.onServerDamageDealt?.Invoke(new DamageReport(damageInfo, this, damage));
+			GlobalEventManager.onServerDamageDealt?.Invoke(new DamageReport(damageInfo, damage));
 		}
 
 		public float HealFraction(float fraction, ProcChainMask procChainMask)
@@ -88,24 +88,20 @@ namespace RoR2
 	public class DamageInfo
 	{
 		public GameObject attacker, inflictor;
-		public float damage, procCoefficient;
+		public float damage;
 		public bool crit;
-		public Vector3 position;
 	}
 
 	public class DamageReport
 	{
 		public readonly DamageInfo damageInfo;
-		public readonly HealthComponent victim;
-		public readonly CharacterBody attackerBody, victimBody;
+		public readonly CharacterBody attackerBody;
 		public readonly float damageDealt;
 
-		public DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt)
+		public DamageReport(DamageInfo damageInfo, float damageDealt)
 		{
 			this.damageInfo = damageInfo;
-			this.victim = victim;
 			this.damageDealt = damageDealt;
-			victimBody = victim.body;
 			attackerBody = damageInfo.attacker ? damageInfo.attacker.GetComponent<CharacterBody>() : null;
 		}
 	}
