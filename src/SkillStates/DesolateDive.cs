@@ -30,7 +30,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
             base.OnEnter();
 
             PlayAnimation("FullBody, Override", "DiveStart");
-            KnightSounds.Play("Play_merc_m2_uppercut", gameObject);
+            KnightSounds.Play(KnightSounds.DiveStart, gameObject);
 
             // Only a grounded start hops; unground first or the motor would stick to the floor and
             // cancel the upward speed.
@@ -110,7 +110,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
         private void Impact()
         {
             PlayAnimation("FullBody, Override", "DiveLand");
-            KnightSounds.Play("Play_parent_attack1_slam", gameObject);
+            KnightSounds.Play(KnightSounds.DiveImpact, gameObject);
 
             Vector3 point = characterBody.footPosition;
 

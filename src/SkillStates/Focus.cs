@@ -55,7 +55,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
                     }
                 }
 
-                KnightSounds.Play("Play_item_proc_TPhealingNova", gameObject);
+                KnightSounds.Play(KnightSounds.FocusHeal, gameObject);
             }
 
             if (isAuthority)

@@ -22,7 +22,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
             duration = baseDuration / attackSpeedStat;
 
             PlayAnimation("Gesture, Override", "Scream", "Spell.playbackRate", duration);
-            KnightSounds.Play("Play_mage_R_lightningBlast", gameObject);
+            KnightSounds.Play(KnightSounds.Wraiths, gameObject);
         }
 
         public override void FixedUpdate()

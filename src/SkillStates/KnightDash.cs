@@ -13,7 +13,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
 
         // what changes between dash skills
         protected virtual GameObject Effect => KnightAssets.dashEffect;
-        protected virtual string Sound => "Play_huntress_shift_mini_blink";
+        protected virtual string Sound => KnightSounds.Dash;
 
         public override void OnEnter()
         {

@@ -121,7 +121,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
             if (stopwatch >= attackStartTime && !hasFired)
             {
                 hasFired = true;
-                KnightSounds.PlayAttackSpeed("Play_merc_sword_swing", gameObject, attackSpeedStat);
+                KnightSounds.PlayAttackSpeed(KnightSounds.NailSwing, gameObject, attackSpeedStat);
                 if (KnightAssets.nailSwingEffect)
                 {
                     string muzzle = kind == Kind.Pogo ? "SwingDown" : (kind == Kind.Up ? "SwingUp" : "SwingCenter");
@@ -141,7 +141,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
 
         private void OnHitAuthority()
         {
-            KnightSounds.Play("Play_merc_sword_impact", gameObject);
+            KnightSounds.Play(KnightSounds.NailHit, gameObject);
 
             if (kind == Kind.Pogo)
             {

@@ -13,7 +13,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
         private int originalLayer;
 
         protected override UnityEngine.GameObject Effect => KnightAssets.shadeDashEffect;
-        protected override string Sound => "Play_imp_attack_blink";
+        protected override string Sound => KnightSounds.ShadeDash;
 
         public override void OnEnter()
         {

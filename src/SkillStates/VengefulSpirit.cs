@@ -39,7 +39,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
 
         private void Fire()
         {
-            KnightSounds.Play("Play_lunar_wisp_attack2_launch", gameObject);
+            KnightSounds.Play(KnightSounds.VengefulSpirit, gameObject);
             // Sound plays on every copy, but only the authority pushes the body and spawns the
             // projectile.
             if (!isAuthority) return;
