@@ -17,9 +17,8 @@ namespace KnightMod.Survivors.Knight
 
 		public static bool IsKnight(CharacterBody body)
 		{
-			// Matches the NAME token built in KnightTokens, so changing that prefix breaks this
-			// check.
-			return body && body.baseNameToken == "ZALRIVO_KNIGHT_NAME";
+			// Matches the NAME token built in KnightTokens.
+			return body && body.baseNameToken == KnightSurvivor.KNIGHT_PREFIX + "NAME";
 		}
 
 		private static void OnServerDamageDealt(DamageReport report)

@@ -21,7 +21,7 @@ namespace KnightMod.Survivors.Knight
 
         /// <summary>
         /// These names link the hitbox groups made in CreateHitboxes to the skill states that look
-        /// them up, so a rename must change both sides.
+        /// them up.
         /// </summary>
         public const string HitboxNail = "NailGroup";
         public const string HitboxUp = "UpSlashGroup";

@@ -1,3 +1,4 @@
+using KnightMod.Survivors.Knight.Achievements;
 using R2API;
 using System;
 
@@ -33,7 +34,7 @@ namespace KnightMod.Survivors.Knight
 		public static void AddKnightTokens()
 		{
 			// NAME under this prefix is the token IsKnight compares against.
-			string prefix = "ZALRIVO_KNIGHT_";
+			string prefix = KnightSurvivor.KNIGHT_PREFIX;
 			string NEWLINE = Environment.NewLine;
 
 			Add(prefix + "NAME",
@@ -125,11 +126,9 @@ namespace KnightMod.Survivors.Knight
 				string.Format("Segure para concentrar ALMA: a cada {0}s gasta <style=cIsUtility>{1} de ALMA</style> para <style=cIsHealing>curar {2} da vida máxima</style>. Você não se move enquanto foca.",
 					0.9f, 3, Pct(0.25f)));
 
-			// This achievement id must equal the one KnightUnlockables passes for the mastery
-			// skin.
-			Add(Modules.Tokens.GetAchievementNameToken(prefix + "masteryAchievement"),
+			Add(Modules.Tokens.GetAchievementNameToken(KnightMasteryAchievement.identifier),
 				"The Knight: Mastery", "O Cavaleiro: Maestria");
-			Add(Modules.Tokens.GetAchievementDescriptionToken(prefix + "masteryAchievement"),
+			Add(Modules.Tokens.GetAchievementDescriptionToken(KnightMasteryAchievement.identifier),
 				"As The Knight, beat the game or obliterate on Monsoon.",
 				"Como O Cavaleiro, vença o jogo ou se oblitere no Monção.");
 		}

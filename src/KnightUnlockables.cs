@@ -1,4 +1,5 @@
 using KnightMod.Modules.Characters;
+using KnightMod.Survivors.Knight.Achievements;
 using RoR2;
 
 namespace KnightMod.Survivors.Knight
@@ -13,8 +14,8 @@ namespace KnightMod.Survivors.Knight
 			// Needs CharacterBase<KnightSurvivor>.instance and its asset bundle to exist before
 			// this runs.
 			masterySkinUnlockableDef = Modules.Content.CreateAndAddUnlockbleDef(
-				"ZALRIVO_KNIGHT_masteryUnlockable",
-				Modules.Tokens.GetAchievementNameToken("ZALRIVO_KNIGHT_masteryAchievement"),
+				KnightMasteryAchievement.unlockableIdentifier,
+				Modules.Tokens.GetAchievementNameToken(KnightMasteryAchievement.identifier),
 				CharacterBase<KnightSurvivor>.instance.assetBundle.LoadAsset<UnityEngine.Sprite>("texMasteryAchievement"));
 		}
 	}

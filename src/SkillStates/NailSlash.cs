@@ -57,7 +57,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
 
             StartAimMode(0.5f + duration);
 
-            string hitBoxGroup = kind == Kind.Pogo ? "DownSlashGroup" : (kind == Kind.Up ? "UpSlashGroup" : "NailGroup");
+            string hitBoxGroup = kind == Kind.Pogo ? KnightSurvivor.HitboxDown : (kind == Kind.Up ? KnightSurvivor.HitboxUp : KnightSurvivor.HitboxNail);
             attack = new OverlapAttack
             {
                 damageType = DamageType.Generic,
