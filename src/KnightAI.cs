@@ -24,7 +24,7 @@ namespace KnightMod.Survivors.Knight
 			}
 
 			AddDriver(master, "Nail", SkillSlot.Primary, 4f);
-			AddDriver(master, "Dive", SkillSlot.Special, 9f);
+			AddDriver(master, "Dive", SkillSlot.Special, KnightStaticValues.diveRadius);
 			AddDriver(master, "Spirit", SkillSlot.Secondary, 45f);
 			// Mothwing Cloak has no cooldown, so it always closes the rest of the gap.
 			AddDriver(master, "Dash", SkillSlot.Utility, float.PositiveInfinity);

@@ -79,8 +79,8 @@ namespace KnightMod.Survivors.Knight
 			if (projectileSimple)
 			{
 				// 55 units/s over 0.9 s gives a reach of about 49.5 units.
-				projectileSimple.desiredForwardSpeed = 55f;
-				projectileSimple.lifetime = 0.9f;
+				projectileSimple.desiredForwardSpeed = KnightStaticValues.vengefulSpiritSpeed;
+				projectileSimple.lifetime = KnightStaticValues.vengefulSpiritLifetime;
 			}
 
 			Modules.Content.AddProjectilePrefab(vengefulSpiritProjectile);

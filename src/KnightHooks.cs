@@ -30,7 +30,7 @@ namespace KnightMod.Survivors.Knight
 			{
 				// Gives one SOUL per damage report, so one swing hitting three enemies gives
 				// three.
-				KnightSoul.Add(report.attackerBody, 1);
+				KnightSoul.Add(report.attackerBody, KnightStaticValues.soulPerHit);
 			}
 		}
 	}

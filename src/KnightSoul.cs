@@ -20,7 +20,7 @@ namespace KnightMod.Survivors.Knight
 			// Runs on the server only. Zero or negative amounts are ignored, and the total clamps
 			// at 9: 8 + 3 gives 9.
 			if (!NetworkServer.active || !body || amount <= 0) return;
-			body.SetBuffCount(KnightBuffs.soulBuff.buffIndex, Mathf.Min(Get(body) + amount, 9));
+			body.SetBuffCount(KnightBuffs.soulBuff.buffIndex, Mathf.Min(Get(body) + amount, KnightStaticValues.soulMax));
 		}
 
 		public static bool TrySpend(CharacterBody body, int amount)
@@ -39,9 +39,9 @@ namespace KnightMod.Survivors.Knight
 	public class SoulSkillDef : SkillDef
 	{
 		/// <summary>
-		/// The cost text in KnightTokens hard-codes 3, so change both together.
+		/// The cost text in KnightTokens shows soulSpellCost, this field's default.
 		/// </summary>
-		public int soulCost = 3;
+		public int soulCost = KnightStaticValues.soulSpellCost;
 
 		public override bool IsReady([NotNull] GenericSkill skillSlot)
 		{

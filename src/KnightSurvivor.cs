@@ -334,7 +334,7 @@ namespace KnightMod.Survivors.Knight
 
             Skills.AddUtilitySkills(bodyPrefab,
                 CreateDash("KnightMothwingCloak", "UTILITY_DASH", "texMothwingIcon", typeof(SkillStates.KnightDash), 0f),
-                CreateDash("KnightShadeCloak", "UTILITY_SHADE", "texShadeCloakIcon", typeof(SkillStates.ShadeDash), 1.5f));
+                CreateDash("KnightShadeCloak", "UTILITY_SHADE", "texShadeCloakIcon", typeof(SkillStates.ShadeDash), KnightStaticValues.shadeCloakCooldown));
         }
 
         private void AddSpecialSkills()

@@ -26,10 +26,10 @@ namespace KnightMod.Survivors.Knight
 		}
 
 		/// <summary>
-		/// The 3 mirrors the default SoulSkillDef.soulCost. These strings never read the real cost.
+		/// soulSpellCost is the default SoulSkillDef.soulCost.
 		/// </summary>
-		private static string SoulEn => string.Format("Costs <style=cIsUtility>{0} SOUL</style>.", 3);
-		private static string SoulPt => string.Format("Custa <style=cIsUtility>{0} de ALMA</style>.", 3);
+		private static string SoulEn => string.Format("Costs <style=cIsUtility>{0} SOUL</style>.", KnightStaticValues.soulSpellCost);
+		private static string SoulPt => string.Format("Custa <style=cIsUtility>{0} de ALMA</style>.", KnightStaticValues.soulSpellCost);
 
 		public static void AddKnightTokens()
 		{
@@ -73,30 +73,27 @@ namespace KnightMod.Survivors.Knight
 
 			Add(prefix + "PASSIVE_NAME",
 				"SOUL Vessel", "Receptáculo de Alma");
-			// The 9 repeats the cap in KnightSoul.Add.
 			Add(prefix + "PASSIVE_DESCRIPTION",
-				string.Format("Nail hits gather <style=cIsUtility>SOUL</style> (max {0}). Spells spend it. <style=cIsUtility>Monarch Wings</style>: you can jump twice.", 9),
-				string.Format("Golpes de ferrão juntam <style=cIsUtility>ALMA</style> (máx {0}). Os feitiços a consomem. <style=cIsUtility>Asas de Monarca</style>: você pode pular duas vezes.", 9));
+				string.Format("Nail hits gather <style=cIsUtility>SOUL</style> (max {0}). Spells spend it. <style=cIsUtility>Monarch Wings</style>: you can jump twice.", KnightStaticValues.soulMax),
+				string.Format("Golpes de ferrão juntam <style=cIsUtility>ALMA</style> (máx {0}). Os feitiços a consomem. <style=cIsUtility>Asas de Monarca</style>: você pode pular duas vezes.", KnightStaticValues.soulMax));
 
 			Add(prefix + "PRIMARY_NAIL_NAME",
 				"Nail", "Ferrão");
-			// Numbers in these descriptions are literals and do not follow changes to the skills'
-			// real values.
 			Add(prefix + "PRIMARY_NAIL_DESCRIPTION",
-				"Slash for <style=cIsDamage>" + Pct(2.3f) + " damage</style>. Aim up to slash upward; aim down in the air to <style=cIsUtility>pogo</style> off enemies.",
-				"Golpeia causando <style=cIsDamage>" + Pct(2.3f) + " de dano</style>. Mire para cima para golpear acima; mire para baixo no ar para dar <style=cIsUtility>pogo</style> nos inimigos.");
+				"Slash for <style=cIsDamage>" + Pct(KnightStaticValues.nailDamageCoefficient) + " damage</style>. Aim up to slash upward; aim down in the air to <style=cIsUtility>pogo</style> off enemies.",
+				"Golpeia causando <style=cIsDamage>" + Pct(KnightStaticValues.nailDamageCoefficient) + " de dano</style>. Mire para cima para golpear acima; mire para baixo no ar para dar <style=cIsUtility>pogo</style> nos inimigos.");
 
 			Add(prefix + "SECONDARY_SPIRIT_NAME",
 				"Vengeful Spirit", "Espírito Vingativo");
 			Add(prefix + "SECONDARY_SPIRIT_DESCRIPTION",
-				SoulEn + " Conjure a spirit that flies forward, <style=cIsDamage>piercing</style> enemies for <style=cIsDamage>" + Pct(6.5f) + " damage</style>.",
-				SoulPt + " Conjura um espírito que voa à frente, <style=cIsDamage>atravessando</style> inimigos e causando <style=cIsDamage>" + Pct(6.5f) + " de dano</style>.");
+				SoulEn + " Conjure a spirit that flies forward, <style=cIsDamage>piercing</style> enemies for <style=cIsDamage>" + Pct(KnightStaticValues.vengefulSpiritDamageCoefficient) + " damage</style>.",
+				SoulPt + " Conjura um espírito que voa à frente, <style=cIsDamage>atravessando</style> inimigos e causando <style=cIsDamage>" + Pct(KnightStaticValues.vengefulSpiritDamageCoefficient) + " de dano</style>.");
 
 			Add(prefix + "SECONDARY_WRAITHS_NAME",
 				"Howling Wraiths", "Gritos Uivantes");
 			Add(prefix + "SECONDARY_WRAITHS_DESCRIPTION",
-				string.Format("{0} Scream, unleashing wraiths above you that strike <style=cIsDamage>{1} times</style> for <style=cIsDamage>{2} damage</style>.", SoulEn, 3, Pct(2.8f)),
-				string.Format("{0} Grita, libertando espectros acima de você que atingem <style=cIsDamage>{1} vezes</style> com <style=cIsDamage>{2} de dano</style>.", SoulPt, 3, Pct(2.8f)));
+				string.Format("{0} Scream, unleashing wraiths above you that strike <style=cIsDamage>{1} times</style> for <style=cIsDamage>{2} damage</style>.", SoulEn, KnightStaticValues.wraithsHits, Pct(KnightStaticValues.wraithsDamageCoefficient)),
+				string.Format("{0} Grita, libertando espectros acima de você que atingem <style=cIsDamage>{1} vezes</style> com <style=cIsDamage>{2} de dano</style>.", SoulPt, KnightStaticValues.wraithsHits, Pct(KnightStaticValues.wraithsDamageCoefficient)));
 
 			Add(prefix + "UTILITY_DASH_NAME",
 				"Mothwing Cloak", "Capa de Mariposa");
@@ -113,8 +110,8 @@ namespace KnightMod.Survivors.Knight
 			Add(prefix + "SPECIAL_DIVE_NAME",
 				"Desolate Dive", "Mergulho Desolador");
 			Add(prefix + "SPECIAL_DIVE_DESCRIPTION",
-				SoulEn + " Plunge straight down, <style=cIsUtility>invulnerable</style>. The impact deals <style=cIsDamage>" + Pct(7f) + " damage</style> around you.",
-				SoulPt + " Mergulha direto para baixo, <style=cIsUtility>invulnerável</style>. O impacto causa <style=cIsDamage>" + Pct(7f) + " de dano</style> ao redor.");
+				SoulEn + " Plunge straight down, <style=cIsUtility>invulnerable</style>. The impact deals <style=cIsDamage>" + Pct(KnightStaticValues.diveDamageCoefficient) + " damage</style> around you.",
+				SoulPt + " Mergulha direto para baixo, <style=cIsUtility>invulnerável</style>. O impacto causa <style=cIsDamage>" + Pct(KnightStaticValues.diveDamageCoefficient) + " de dano</style> ao redor.");
 
 			Add(prefix + "SECONDARY_FOCUS_NAME",
 				"Focus", "Foco");
@@ -122,9 +119,9 @@ namespace KnightMod.Survivors.Knight
 			// s.
 			Add(prefix + "SECONDARY_FOCUS_DESCRIPTION",
 				string.Format("Hold to focus SOUL: every {0}s spends <style=cIsUtility>{1} SOUL</style> to <style=cIsHealing>heal {2} max health</style>. You cannot move while focusing.",
-					0.9f, 3, Pct(0.25f)),
+					KnightStaticValues.focusTickDuration, KnightStaticValues.soulSpellCost, Pct(KnightStaticValues.focusHealFraction)),
 				string.Format("Segure para concentrar ALMA: a cada {0}s gasta <style=cIsUtility>{1} de ALMA</style> para <style=cIsHealing>curar {2} da vida máxima</style>. Você não se move enquanto foca.",
-					0.9f, 3, Pct(0.25f)));
+					KnightStaticValues.focusTickDuration, KnightStaticValues.soulSpellCost, Pct(KnightStaticValues.focusHealFraction)));
 
 			Add(Modules.Tokens.GetAchievementNameToken(KnightMasteryAchievement.identifier),
 				"The Knight: Mastery", "O Cavaleiro: Maestria");

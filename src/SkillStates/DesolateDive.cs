@@ -76,8 +76,8 @@ namespace KnightMod.Survivors.Knight.SkillStates
                 case Phase.Hop:
                     // The hop rises for 0.18 s at 12 units/s, about 2.2 units, before the fall
                     // starts.
-                    characterMotor.velocity = Vector3.up * 12f;
-                    if (phaseAge >= 0.18f)
+                    characterMotor.velocity = Vector3.up * KnightStaticValues.diveHopSpeed;
+                    if (phaseAge >= KnightStaticValues.diveHopDuration)
                     {
                         phase = Phase.Fall;
                         phaseAge = 0f;
@@ -85,10 +85,10 @@ namespace KnightMod.Survivors.Knight.SkillStates
                     break;
 
                 case Phase.Fall:
-                    characterMotor.velocity = Vector3.down * 60f;
+                    characterMotor.velocity = Vector3.down * KnightStaticValues.diveSpeed;
                     // The landing waits at least 0.05 s into the fall so the grounded flag left
                     // over from the hop does not end it at once; after 3 s it lands anywhere.
-                    if (isAuthority && (characterMotor.isGrounded || phaseAge >= 3f) && phaseAge > 0.05f)
+                    if (isAuthority && (characterMotor.isGrounded || phaseAge >= KnightStaticValues.diveMaxDuration) && phaseAge > 0.05f)
                     {
                         Impact();
                         phase = Phase.Land;
@@ -119,7 +119,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
                 EffectManager.SpawnEffect(KnightAssets.diveImpactEffect, new EffectData
                 {
                     origin = point,
-                    scale = 9f
+                    scale = KnightStaticValues.diveRadius
                 }, true);
             }
 
@@ -131,8 +131,8 @@ namespace KnightMod.Survivors.Knight.SkillStates
                 inflictor = gameObject,
                 teamIndex = GetTeam(),
                 position = point,
-                radius = 9f,
-                baseDamage = 7f * damageStat,
+                radius = KnightStaticValues.diveRadius,
+                baseDamage = KnightStaticValues.diveDamageCoefficient * damageStat,
                 procCoefficient = 1f,
                 falloffModel = BlastAttack.FalloffModel.None,
                 crit = RollCrit(),

@@ -36,15 +36,15 @@ namespace KnightMod.Survivors.Knight.SkillStates
             }
 
             tickAge += Time.fixedDeltaTime;
-            if (tickAge >= 0.9f)
+            if (tickAge >= KnightStaticValues.focusTickDuration)
             {
                 tickAge = 0f;
 
                 // Each tick on the server spends 3 soul to heal a quarter of max health; with too
                 // little soul nothing is healed.
-                if (NetworkServer.active && KnightSoul.TrySpend(characterBody, 3))
+                if (NetworkServer.active && KnightSoul.TrySpend(characterBody, KnightStaticValues.soulSpellCost))
                 {
-                    healthComponent.HealFraction(0.25f, default(ProcChainMask));
+                    healthComponent.HealFraction(KnightStaticValues.focusHealFraction, default(ProcChainMask));
                     if (KnightAssets.focusHealEffect)
                     {
                         EffectManager.SpawnEffect(KnightAssets.focusHealEffect, new EffectData
@@ -63,7 +63,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
                 bool held = inputBank && inputBank.skill2.down;
                 // Right after a tick (tickAge under 0.05) the soul check is skipped so it does not
                 // end on the same frame the server spent the soul.
-                bool hasSoul = KnightSoul.Get(characterBody) >= 3 || tickAge < 0.05f;
+                bool hasSoul = KnightSoul.Get(characterBody) >= KnightStaticValues.soulSpellCost || tickAge < 0.05f;
 
                 if (!held || !hasSoul)
                 {

@@ -37,7 +37,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
 
             // Hits fall at 0.15, 0.25 and 0.35 s, divided by attack speed; only one hit fires per
             // fixed step.
-            if (hitsFired < 3 && fixedAge >= (firstHit + hitInterval * hitsFired) / attackSpeedStat)
+            if (hitsFired < KnightStaticValues.wraithsHits && fixedAge >= (firstHit + hitInterval * hitsFired) / attackSpeedStat)
             {
                 hitsFired++;
                 if (isAuthority)
@@ -47,7 +47,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
             }
 
             // Ends only after all three hits, even if duration ran out first.
-            if (isAuthority && fixedAge >= duration && hitsFired >= 3)
+            if (isAuthority && fixedAge >= duration && hitsFired >= KnightStaticValues.wraithsHits)
             {
                 outer.SetNextStateToMain();
             }
@@ -57,14 +57,14 @@ namespace KnightMod.Survivors.Knight.SkillStates
         {
             // The blast is 2.8 units above the body's centre, so it mainly hits enemies above and
             // beside the Knight.
-            Vector3 point = characterBody.corePosition + Vector3.up * 2.8f;
+            Vector3 point = characterBody.corePosition + Vector3.up * KnightStaticValues.wraithsHeight;
 
             if (KnightAssets.wraithsEffect)
             {
                 EffectManager.SpawnEffect(KnightAssets.wraithsEffect, new EffectData
                 {
                     origin = point,
-                    scale = 8f
+                    scale = KnightStaticValues.wraithsRadius
                 }, true);
             }
 
@@ -74,8 +74,8 @@ namespace KnightMod.Survivors.Knight.SkillStates
                 inflictor = gameObject,
                 teamIndex = GetTeam(),
                 position = point,
-                radius = 8f,
-                baseDamage = 2.8f * damageStat,
+                radius = KnightStaticValues.wraithsRadius,
+                baseDamage = KnightStaticValues.wraithsDamageCoefficient * damageStat,
                 procCoefficient = 0.7f,
                 falloffModel = BlastAttack.FalloffModel.None,
                 crit = RollCrit(),

@@ -28,9 +28,9 @@ namespace KnightMod.Survivors.Knight.SkillStates
 
             // Dash speed is five times move speed; at 7.5 that is 37.5 units/s for 0.25 s, about
             // 9.4 units.
-            speed = moveSpeedStat * 5f;
+            speed = moveSpeedStat * KnightStaticValues.dashSpeedCoefficient;
 
-            PlayAnimation("FullBody, Override", "Dash", "Dash.playbackRate", 0.25f);
+            PlayAnimation("FullBody, Override", "Dash", "Dash.playbackRate", KnightStaticValues.dashDuration);
             KnightSounds.Play(Sound, gameObject);
 
             if (Effect)
@@ -93,7 +93,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
                 }
             }
 
-            if (isAuthority && fixedAge >= 0.25f)
+            if (isAuthority && fixedAge >= KnightStaticValues.dashDuration)
             {
                 outer.SetNextStateToMain();
             }

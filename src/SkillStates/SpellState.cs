@@ -12,7 +12,7 @@ namespace KnightMod.Survivors.Knight.SkillStates
         /// Matches soulSpellCost in the static values; overrides change the price of one spell
         /// only.
         /// </summary>
-        protected virtual int SoulCost => 3;
+        protected virtual int SoulCost => KnightStaticValues.soulSpellCost;
 
         public override void OnEnter()
         {
