@@ -352,16 +352,12 @@ namespace KnightMod.Survivors.Knight
             ModelSkinController skinController = prefabCharacterModel.gameObject.AddComponent<ModelSkinController>();
             CharacterModel.RendererInfo[] baseRendererInfos = prefabCharacterModel.baseRendererInfos;
 
-            List<SkinDef> skins = new List<SkinDef>();
-
             SkinDef defaultSkin = Skins.CreateSkinDef("DEFAULT_SKIN",
                 assetBundle.LoadAsset<Sprite>("texKnightIcon"),
                 baseRendererInfos,
                 prefabCharacterModel.gameObject);
 
-            skins.Add(defaultSkin);
-
-            skinController.skins = skins.ToArray();
+            skinController.skins = new SkinDef[] { defaultSkin };
         }
 
         public override void InitializeCharacterMaster()
